@@ -1,3 +1,5 @@
+namespace RangeConverter
+{
 /// <summary>
 /// A page Bates number paired with a document break flag
 /// </summary>
@@ -10,4 +12,5 @@ public struct BatesBreakPair
     /// </summary>
     public bool DocBreak;
     #endregion
+}
 }

@@ -1,5 +1,7 @@
 using System;
 
+namespace RangeConverter
+{
 /// <summary>
 /// Event Handler to update GUI with progress complete.
 /// </summary>
@@ -8,3 +10,4 @@ using System;
 /// <param name="count">Current line number</param>
 /// <param name="errors">Error count</param>
 public delegate void LTRProgressChangedEventHandler(object sender, EventArgs e, int count, int errors);
+}
