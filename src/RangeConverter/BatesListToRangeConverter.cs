@@ -53,8 +53,8 @@ namespace RangeConverter
             lastValidBates = bates;
             begBatesOfCurrentRange = bates;
 
-            // The first line is line 0 for logging; errors in the second input line are logged as
-            // line 1.
+            // Counts the lines read, so the second input line is at 1; errors are logged with the
+            // 1-based input line, lineNumber + 1.
             int lineNumber = 1;
             foreach (var batesNoString in BatesNoList.Skip(1))
             {
@@ -79,7 +79,7 @@ namespace RangeConverter
                 catch (Exception ex)
                 {
                     errorCount++;
-                    _errorLogger.WriteToLog(_errorLogger.SurroundWithQuotes(lineNumber.ToString()) + "," + _errorLogger.SurroundWithQuotes(ex.Message));
+                    _errorLogger.WriteToLog(_errorLogger.SurroundWithQuotes((lineNumber + 1).ToString()) + "," + _errorLogger.SurroundWithQuotes(ex.Message));
                 }
                 finally
                 {

@@ -84,7 +84,7 @@ namespace RangeConverter.Tests
             var ranges = ListToRanges("ABC001", "ABC002", "ABC003", "ABC005", "", "ABC006", "ABC007");
 
             Assert.Equal(new[] { "ABC001-ABC003", "ABC005-ABC007" }, ranges);
-            Assert.EndsWith(",\"Invalid Bates Number\"", File.ReadAllLines(LogPath).Single(line => line != "\"Line\",\"Message\""));
+            Assert.Equal(new[] { "\"Line\",\"Message\"", "\"5\",\"Invalid Bates Number\"" }, File.ReadAllLines(LogPath));
             Assert.Equal(new[] { 7, 1 }, _progress.Last());
         }
     }
