@@ -331,7 +331,18 @@ namespace RangeConverter
         private async void ConvertRangesToListAsync(string InputPath, string OutputPath)
         {
             // Run the conversion on a background task
-            await System.Threading.Tasks.Task.Factory.StartNew(() => this.ConvertRangesToList(InputPath, OutputPath));
+            try
+            {
+                await System.Threading.Tasks.Task.Factory.StartNew(() => this.ConvertRangesToList(InputPath, OutputPath));
+            }
+            catch (Exception ex)
+            {
+                // A failure, such as a locked output file, is shown and gives the controls back
+                // instead of the completion message.
+                EnableControls();
+                MessageBox.Show(ex.Message, "Exception");
+                return;
+            }
 
             // This runs only after the background task ends, so the user cannot start a second
             // conversion while the first one still uses the shared paths and counters.
@@ -484,7 +495,18 @@ namespace RangeConverter
         private async void ConvertListToRangesAsync(string InputPath, string OutputPath)
         {
             // Run the conversion on a background task
-            await System.Threading.Tasks.Task.Factory.StartNew(() => this.ConvertListToRanges(InputPath, OutputPath));
+            try
+            {
+                await System.Threading.Tasks.Task.Factory.StartNew(() => this.ConvertListToRanges(InputPath, OutputPath));
+            }
+            catch (Exception ex)
+            {
+                // A failure, such as a locked output file, is shown and gives the controls back
+                // instead of the completion message.
+                EnableControls();
+                MessageBox.Show(ex.Message, "Exception");
+                return;
+            }
 
             EnableControls();
 
