@@ -87,8 +87,10 @@ namespace RangeConverter
                 }
             }
 
-            // With no trailing digit the prefix, value and width stay at their defaults, so width
-            // is 0.
+            // Text with no trailing digit is not a page number.
+            if (nonNumberIndex == 0)
+                throw new Exception("Invalid Bates Number");
+
             if (nonNumberIndex > 0)
             {
                 

@@ -58,7 +58,7 @@ namespace RangeConverter
                     continue;
                 }
 
-                if (String.IsNullOrEmpty(batesFolder[0]))
+                if (String.IsNullOrWhiteSpace(batesFolder[0]))
                 {
                     _errorLogger.WriteToLog(_errorLogger.SurroundWithQuotes((currentListCount + 1).ToString()) + "," + _errorLogger.SurroundWithQuotes("BegDoc value is empty"));
                     errorCount++;
@@ -70,10 +70,21 @@ namespace RangeConverter
                 string batesString = batesFolder[0].Trim();
                 
                 // Create the first number
-                BatesNumber begBatesNumber = new BatesNumber(batesString);
+                BatesNumber begBatesNumber;
+                try
+                {
+                    begBatesNumber = new BatesNumber(batesString);
+                }
+                catch (Exception ex)
+                {
+                    _errorLogger.WriteToLog(_errorLogger.SurroundWithQuotes((currentListCount + 1).ToString()) + "," + _errorLogger.SurroundWithQuotes(ex.Message));
+                    errorCount++;
+                    currentListCount++;
+                    continue;
+                }
 
                 // Check if we have an endDoc number. If not, the begDoc == endDoc
-                if (batesFolder.Length == 1 || String.IsNullOrEmpty(batesFolder[1]))
+                if (batesFolder.Length == 1 || String.IsNullOrWhiteSpace(batesFolder[1]))
                 {
                     // This bates number is only written out, no list range is built since end doc number is missing
                     BatesBreakPair bp;
@@ -90,7 +101,18 @@ namespace RangeConverter
                 batesString = batesFolder[1].Trim();
 
                 // Create the final number
-                BatesNumber endBatesNumber = new BatesNumber(batesString);
+                BatesNumber endBatesNumber;
+                try
+                {
+                    endBatesNumber = new BatesNumber(batesString);
+                }
+                catch (Exception ex)
+                {
+                    _errorLogger.WriteToLog(_errorLogger.SurroundWithQuotes((currentListCount + 1).ToString()) + "," + _errorLogger.SurroundWithQuotes(ex.Message));
+                    errorCount++;
+                    currentListCount++;
+                    continue;
+                }
                 
                 // If the first part of a bates number is missing, copy it
                 if (!String.IsNullOrEmpty(begBatesNumber.Prefix) && String.IsNullOrEmpty(endBatesNumber.Prefix))

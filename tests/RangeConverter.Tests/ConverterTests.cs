@@ -64,28 +64,30 @@ namespace RangeConverter.Tests
         [Fact]
         public void RangesToList_LogsBadLinesWithTheirLineNumber_AndSkipsThem()
         {
-            var pages = RangesToList(",ABC003", "ABC001,ABC002,ABC003", "ABC001,XYZ003", "ABC005,ABC003", "ABC007,ABC008");
+            var pages = RangesToList(",ABC003", " ,ABC003", "ABC001,ABC002,ABC003", "ABC001,XYZ003", "ABC005,ABC003", "ABC,ABD", "ABC007,ABC008");
 
             Assert.Equal(new[] { "ABC007", "ABC008" }, pages);
             Assert.Equal(new[]
             {
                 "\"Line\",\"Message\"",
                 "\"1\",\"BegDoc value is empty\"",
-                "\"2\",\"Invalid Bates range\"",
-                "\"3\",\"BegDoc and EndDoc have different prefixes\"",
-                "\"4\",\"BegDoc is larger than EndDoc\"",
+                "\"2\",\"BegDoc value is empty\"",
+                "\"3\",\"Invalid Bates range\"",
+                "\"4\",\"BegDoc and EndDoc have different prefixes\"",
+                "\"5\",\"BegDoc is larger than EndDoc\"",
+                "\"6\",\"Invalid Bates Number\"",
             }, File.ReadAllLines(LogPath));
-            Assert.Equal(new[] { 5, 4 }, _progress.Last());
+            Assert.Equal(new[] { 7, 6 }, _progress.Last());
         }
 
         [Fact]
-        public void ListToRanges_LogsAnEmptyLineAtItsLineNumber_AndKeepsTheOpenRange()
+        public void ListToRanges_LogsAnEmptyOrNonNumberLineAtItsLineNumber_AndKeepsTheOpenRange()
         {
-            var ranges = ListToRanges("ABC001", "ABC002", "ABC003", "ABC005", "", "ABC006", "ABC007");
+            var ranges = ListToRanges("ABC001", "ABC002", "ABC003", "ABC005", "", "ABC006", "BATES", "ABC007");
 
             Assert.Equal(new[] { "ABC001-ABC003", "ABC005-ABC007" }, ranges);
-            Assert.Equal(new[] { "\"Line\",\"Message\"", "\"5\",\"Invalid Bates Number\"" }, File.ReadAllLines(LogPath));
-            Assert.Equal(new[] { 7, 1 }, _progress.Last());
+            Assert.Equal(new[] { "\"Line\",\"Message\"", "\"5\",\"Invalid Bates Number\"", "\"7\",\"Invalid Bates Number\"" }, File.ReadAllLines(LogPath));
+            Assert.Equal(new[] { 8, 2 }, _progress.Last());
         }
     }
 }
