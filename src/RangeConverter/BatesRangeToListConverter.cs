@@ -145,13 +145,14 @@ namespace RangeConverter
                 // Output the numbers to the final object.
                 if (begBatesNumber.NumericValue <= endBatesNumber.NumericValue)
                 {
+                    int firstPage = begBatesNumber.NumericValue;
                     for (int i = begBatesNumber.NumericValue; i <= endBatesNumber.NumericValue; i++)
                     {
                         BatesBreakPair bp;
                         // The start number is advanced in place, so its ToString gives the current
                         // page each pass.
                         bp.PageBates = begBatesNumber.ToString();
-                        if (i == begBatesNumber.NumericValue)
+                        if (i == firstPage)
                             bp.DocBreak = true;
                         else
                             bp.DocBreak = false;
