@@ -87,10 +87,6 @@ namespace RangeConverter
                 }
             }
 
-            // Text with no trailing digit is not a page number.
-            if (nonNumberIndex == 0)
-                throw new Exception("Invalid Bates Number");
-
             if (nonNumberIndex > 0)
             {
                 
@@ -101,6 +97,11 @@ namespace RangeConverter
                 // A tail too long for int fails TryParse and leaves the value 0 without an error.
                 int.TryParse(CompositeBatesNumber.Substring(CompositeBatesNumber.Length - nonNumberIndex), out outputNumber);
                 _numericValue = outputNumber;
+            }
+            else
+            {
+                // Text with no trailing digit is not a page number.
+                throw new Exception("Invalid Bates Number");
             }
         } // function ParseBates ends here
     } // class BatesNumber ends here
