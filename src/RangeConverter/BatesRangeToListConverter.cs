@@ -40,7 +40,7 @@ namespace RangeConverter
         public BatesPairs ConvertRangeToList(IEnumerable<string> BatesRangeList)
         {
             BatesPairs outputReadyBatesNumbers = new BatesPairs();
-            string[] batesFolder;
+            string[] batesRangeParts;
             int currentListCount = 0;
             int errorCount = 0;
 
@@ -48,9 +48,9 @@ namespace RangeConverter
             {
                 // Split yields at least one element, so only more than one separator is rejected
                 // here.
-                batesFolder = batesRangeString.Split(new char[] { Convert.ToChar(_separator) });
+                batesRangeParts = batesRangeString.Split(new char[] { Convert.ToChar(_separator) });
 
-                if (batesFolder.Length > 2 || batesFolder.Length < 1)
+                if (batesRangeParts.Length > 2 || batesRangeParts.Length < 1)
                 {
                     _errorLogger.WriteToLog(_errorLogger.SurroundWithQuotes((currentListCount + 1).ToString()) + "," + _errorLogger.SurroundWithQuotes("Invalid Bates range"));
                     errorCount++;
@@ -58,7 +58,7 @@ namespace RangeConverter
                     continue;
                 }
 
-                if (String.IsNullOrWhiteSpace(batesFolder[0]))
+                if (String.IsNullOrWhiteSpace(batesRangeParts[0]))
                 {
                     _errorLogger.WriteToLog(_errorLogger.SurroundWithQuotes((currentListCount + 1).ToString()) + "," + _errorLogger.SurroundWithQuotes("BegDoc value is empty"));
                     errorCount++;
@@ -67,7 +67,7 @@ namespace RangeConverter
                 }
 
                 // Remove trailing and leading spaces 
-                string batesString = batesFolder[0].Trim();
+                string batesString = batesRangeParts[0].Trim();
                 
                 // Create the first number
                 BatesNumber begBatesNumber;
@@ -84,7 +84,7 @@ namespace RangeConverter
                 }
 
                 // Check if we have an endDoc number. If not, the begDoc == endDoc
-                if (batesFolder.Length == 1 || String.IsNullOrWhiteSpace(batesFolder[1]))
+                if (batesRangeParts.Length == 1 || String.IsNullOrWhiteSpace(batesRangeParts[1]))
                 {
                     // This bates number is only written out, no list range is built since end doc number is missing
                     BatesBreakPair bp;
@@ -98,7 +98,7 @@ namespace RangeConverter
                     continue;
                 }
                 
-                batesString = batesFolder[1].Trim();
+                batesString = batesRangeParts[1].Trim();
 
                 // Create the final number
                 BatesNumber endBatesNumber;
