@@ -93,10 +93,8 @@ namespace RangeConverter
                 _numberOfDigits = nonNumberIndex;
                 _prefix = CompositeBatesNumber.Substring(0, CompositeBatesNumber.Length - nonNumberIndex);
 
-                int outputNumber = 0;
                 // A tail too long for int fails TryParse and leaves the value 0 without an error.
-                int.TryParse(CompositeBatesNumber.Substring(CompositeBatesNumber.Length - nonNumberIndex), out outputNumber);
-                _numericValue = outputNumber;
+                int.TryParse(CompositeBatesNumber.Substring(CompositeBatesNumber.Length - nonNumberIndex), out _numericValue);
             }
             else
             {
